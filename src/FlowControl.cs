@@ -1,11 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.EventSystems;
-using UnityEngine.Rendering;
-using UnityEngine.Events;
 using System.Collections.Generic;
 using Vuforia;
-using UnityEngine.SceneManagement;
 using System.Collections;
 using UnityEngine.Networking;
 using DG.Tweening;
@@ -133,7 +129,7 @@ public class FlowControl : MonoBehaviour
     {
         ToPage(GlobalEnum.UIState.Connecting);
 
-        StartBGDownload();
+        StartCoroutine(AskForDLPermission_E());
     }
 
     public IEnumerator AskForDLPermission_E()
@@ -147,9 +143,9 @@ public class FlowControl : MonoBehaviour
         }
 
         bool _IsShowDialog = false;
-        // A silence flag skips the dialog even on first run; otherwise the dialog shows only while
+        // A NoShow flag skips the dialog even on first run; otherwise the dialog shows only while
         // the stored flag is still 0.
-        if (DLInfoDiscloser.Instance.Flag == DLInfoDiscloser.FlagType.silence)
+        if (DLInfoDiscloser.Instance.Flag == DLInfoDiscloser.DiscloserFlag.NoShow)
         {
             _IsShowDialog = false;
         }
@@ -201,6 +197,7 @@ public class FlowControl : MonoBehaviour
     /// </summary>
     public IEnumerator BackgroundDownload_E()
     {
+        EnableConnectingText(true);
         GlobalParam.Instance.m_IsErrorOccured = false;
         yield return StartCoroutine(ARFileManager.Instance.GetData());
         if (GlobalParam.Instance.m_IsErrorOccured)
@@ -333,8 +330,7 @@ public class FlowControl : MonoBehaviour
         }
         else
         {   
-            // Throws if the tween was never started, as on error paths reached without an earlier
-            // EnableConnectingText(true).
+            // The tween is started at the top of BackgroundDownload_E, before any of its error paths.
             m_ConnectingTextTween.Kill(false);
         }
         m_ConnectingText.gameObject.SetActive(iIsEnable);
