@@ -187,7 +187,7 @@ namespace UnityEngine
                 {
                     _Path = _Parent.name + "/" + _Path;
                 }
-                _Text.AppendLine(_Path + ": " + string.Join("; ", _Parts));
+                _Text.AppendLine(_Parts.Count > 0 ? _Path + ": " + string.Join("; ", _Parts) : _Path);
             }
             return _Text.ToString();
         }
