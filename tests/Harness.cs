@@ -137,17 +137,20 @@ public sealed class Harness : IDisposable
     }
 
     /// <summary>
-    /// Skips the opening, agrees where asked and waits for the language page.
+    /// Skips the opening, agrees where asked and waits for the language page; tells whether
+    /// the agree dialog showed.
     /// </summary>
-    public void Launch()
+    public bool Launch()
     {
         Do("click FlowControl.SkipOpeningVideo");
         Until(() => FlowControl.Instance.m_AgreeDLDialog.activeInHierarchy || Shown(GlobalEnum.UIState.LanguageSelect));
-        if (FlowControl.Instance.m_AgreeDLDialog.activeInHierarchy)
+        bool _IsAsked = FlowControl.Instance.m_AgreeDLDialog.activeInHierarchy;
+        if (_IsAsked)
         {
             Do("click FlowControl.StartBGDownload", "click FlowControl.CloseDiscloser");
         }
         Until(() => Shown(GlobalEnum.UIState.LanguageSelect));
+        return _IsAsked;
     }
 
     /// <summary>

@@ -41,20 +41,13 @@ public class PermissionTests
     }
 
     [Fact]
-    public void SecondLaunchDownloadsWithoutAsking()
+    public void FirstLaunchAsksTheSecondDownloadsWithoutAsking()
     {
         using (Harness _Host = new Harness(Harness.ServerFolder))
         {
-            _Host.Launch();
+            Assert.True(_Host.Launch());
             _Host.Relaunch();
-            bool _IsAsked = false;
-            _Host.Do("click FlowControl.SkipOpeningVideo");
-            _Host.Until(() =>
-            {
-                _IsAsked |= Dialog.activeInHierarchy;
-                return Harness.Shown(GlobalEnum.UIState.LanguageSelect);
-            });
-            Assert.False(_IsAsked);
+            Assert.False(_Host.Launch());
         }
     }
 
@@ -65,14 +58,7 @@ public class PermissionTests
         File.WriteAllText(Path.Combine(_Served, "DLInfo.csv"), "0,never shown\r\n");
         using (Harness _Host = new Harness(_Served))
         {
-            bool _IsAsked = false;
-            _Host.Do("click FlowControl.SkipOpeningVideo");
-            _Host.Until(() =>
-            {
-                _IsAsked |= Dialog.activeInHierarchy;
-                return Harness.Shown(GlobalEnum.UIState.LanguageSelect);
-            });
-            Assert.False(_IsAsked);
+            Assert.False(_Host.Launch());
 
             File.WriteAllText(Path.Combine(_Served, "DLInfo.csv"), "1,asked again");
             _Host.Do("key F9");

@@ -197,6 +197,11 @@ namespace UnityEngine
             get { return (float)s_Clock.Elapsed.TotalSeconds; }
         }
 
+        internal static int FrameCount
+        {
+            get { return s_FrameCount; }
+        }
+
         internal static void Register(GameObject iObject)
         {
             s_Objects.Add(iObject);

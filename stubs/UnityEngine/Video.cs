@@ -35,6 +35,7 @@ namespace UnityEngine.Video
 
         string m_URL;
         bool m_IsPreparing;
+        int m_PrepareFrame;
         bool m_IsPrepared;
         bool m_IsPlayPending;
         bool m_IsPlaying;
@@ -58,6 +59,7 @@ namespace UnityEngine.Video
                 return;
             }
             m_IsPreparing = true;
+            m_PrepareFrame = Engine.FrameCount;
         }
 
         /// <summary>
@@ -88,7 +90,7 @@ namespace UnityEngine.Video
 
         internal override void OnFrame()
         {
-            if (m_IsPreparing)
+            if (m_IsPreparing && m_PrepareFrame < Engine.FrameCount)
             {
                 m_IsPreparing = false;
                 m_IsPrepared = true;
