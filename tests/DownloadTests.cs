@@ -23,11 +23,11 @@ public class DownloadTests
     [Fact]
     public void FirstLaunchDownloadsAndLoadsNextLaunchDownloadsNothing()
     {
-        using (Harness _Host = new Harness(Harness.ServerFolder))
+        using (Harness _Host = new Harness(Harness.s_ServerFolder))
         {
             _Host.Launch();
             Assert.Equal(2, Regex.Matches(_Host.Log, " saved").Count);
-            Assert.Equal(File.ReadAllText(Path.Combine(Harness.ServerFolder, "Insects.xml")), File.ReadAllText(Path.Combine(Application.temporaryCachePath, "Insects.xml")));
+            Assert.Equal(File.ReadAllText(Path.Combine(Harness.s_ServerFolder, "Insects.xml")), File.ReadAllText(Path.Combine(Application.temporaryCachePath, "Insects.xml")));
             Assert.Equal(new[] { "Beetle", "Butterfly", "Embed_Mantis" }, Object.FindObjectsOfType<ImageTargetBehaviour>().Select(iTarget => iTarget.name).OrderBy(iName => iName));
             Assert.Equal(2, Tracker.GetActiveDataSets().Count());
 
@@ -117,7 +117,7 @@ public class DownloadTests
     [Fact]
     public void UnloadDeactivatesThenDestroysTargetsThenDataSets()
     {
-        using (Harness _Host = new Harness(Harness.ServerFolder))
+        using (Harness _Host = new Harness(Harness.s_ServerFolder))
         {
             _Host.Launch();
             _Host.Do("click ARFileManager.Unload");

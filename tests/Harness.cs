@@ -15,32 +15,32 @@ using Xunit;
 /// </summary>
 public sealed class Harness : IDisposable
 {
-    public static readonly string Root = FindRoot();
-    public static readonly string ServerFolder = Path.Combine(Root, "stubs", "server");
+    static readonly string s_Root = FindRoot();
+    public static readonly string s_ServerFolder = Path.Combine(s_Root, "stubs", "server");
 
     readonly TextWriter m_Out = Console.Out;
     readonly StringWriter m_Log = new StringWriter();
     readonly int m_Port;
     Process m_Server;
 
-    public readonly string DataFolder;
-    public readonly string BaseURL;
+    readonly string m_DataFolder;
+    readonly string m_BaseURL;
 
-    public Harness(string iServeFolder, string iDataFolder = null, int iWidth = 1920, int iHeight = 1080)
+    public Harness(string iServeFolder, int iWidth = 1920, int iHeight = 1080)
     {
         Console.SetOut(m_Log);
         TcpListener _Listener = new TcpListener(IPAddress.Loopback, 0);
         _Listener.Start();
         m_Port = ((IPEndPoint)_Listener.LocalEndpoint).Port;
         _Listener.Stop();
-        BaseURL = "http://127.0.0.1:" + m_Port + "/";
+        m_BaseURL = "http://127.0.0.1:" + m_Port + "/";
         if (iServeFolder != null)
         {
             Serve(iServeFolder);
         }
-        DataFolder = iDataFolder ?? NewFolder();
-        Engine.Setup(DataFolder, iWidth, iHeight, RuntimePlatform.Android);
-        Scene.Build(BaseURL);
+        m_DataFolder = NewFolder();
+        Engine.Setup(m_DataFolder, iWidth, iHeight, RuntimePlatform.Android);
+        Scene.Build(m_BaseURL);
         Engine.Step();
     }
 
@@ -62,9 +62,9 @@ public sealed class Harness : IDisposable
     public static string CopyServer()
     {
         string _Folder = NewFolder();
-        foreach (string _File in Directory.GetFiles(ServerFolder, "*", SearchOption.AllDirectories))
+        foreach (string _File in Directory.GetFiles(s_ServerFolder, "*", SearchOption.AllDirectories))
         {
-            string _Copy = Path.Combine(_Folder, Path.GetRelativePath(ServerFolder, _File));
+            string _Copy = Path.Combine(_Folder, Path.GetRelativePath(s_ServerFolder, _File));
             Directory.CreateDirectory(Path.GetDirectoryName(_Copy));
             File.Copy(_File, _Copy);
         }
@@ -172,8 +172,8 @@ public sealed class Harness : IDisposable
     public void Relaunch()
     {
         Engine.Unload();
-        Engine.Setup(DataFolder, Screen.width, Screen.height, RuntimePlatform.Android);
-        Scene.Build(BaseURL);
+        Engine.Setup(m_DataFolder, Screen.width, Screen.height, RuntimePlatform.Android);
+        Scene.Build(m_BaseURL);
         Engine.Step();
     }
 

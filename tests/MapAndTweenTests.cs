@@ -9,7 +9,7 @@ public class MapAndTweenTests
     [Fact]
     public void MapButtonShowsForAKnownTargetAndOpensItsWebLink()
     {
-        using (Harness _Host = new Harness(Harness.ServerFolder))
+        using (Harness _Host = new Harness(Harness.s_ServerFolder))
         {
             GameObject _Button = MapDataManager.Instance.m_MapButton;
             _Host.Launch();

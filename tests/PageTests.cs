@@ -22,7 +22,7 @@ public class PageTests
     [Fact]
     public void PagesFadeInTurnAndShowTheChosenLanguage()
     {
-        using (Harness _Host = new Harness(Harness.ServerFolder))
+        using (Harness _Host = new Harness(Harness.s_ServerFolder))
         {
             _Host.Launch();
             _Host.Do("click FlowControl.LanguageSelected 1");
@@ -65,7 +65,7 @@ public class PageTests
         foreach (object[] _Case in _Cases)
         {
             int _Width = (int)_Case[0];
-            using (Harness _Host = new Harness(null, null, _Width, (int)_Case[1]))
+            using (Harness _Host = new Harness(null, _Width, (int)_Case[1]))
             {
                 CanvasScaleDecider _Decider = CanvasScaleDecider.Instance;
                 bool _IsWide = _Width > 1440;

@@ -18,12 +18,12 @@ public class PermissionTests
     [Fact]
     public void FirstLaunchPlaysOpeningAsksDownloadsAndShowsLanguageSelect()
     {
-        using (Harness _Host = new Harness(Harness.ServerFolder))
+        using (Harness _Host = new Harness(Harness.s_ServerFolder))
         {
             _Host.Until(() => _Host.Log.Contains("video ended"));
             _Host.Until(() => Dialog.activeInHierarchy);
             _Host.Until(() => FlowControl.Instance.m_BGPage.Alpha == 1f && Harness.Shown(GlobalEnum.UIState.Connecting));
-            Assert.Equal(File.ReadAllText(Path.Combine(Harness.ServerFolder, "DLInfo.csv")).Substring(2).TrimEnd(), Dialog.GetComponentInChildren<Text>().text);
+            Assert.Equal(File.ReadAllText(Path.Combine(Harness.s_ServerFolder, "DLInfo.csv")).Substring(2).TrimEnd(), Dialog.GetComponentInChildren<Text>().text);
 
             _Host.Do("click FlowControl.StartBGDownload", "click FlowControl.CloseDiscloser");
             Assert.False(Dialog.activeInHierarchy);
@@ -43,7 +43,7 @@ public class PermissionTests
     [Fact]
     public void FirstLaunchAsksTheSecondDownloadsWithoutAsking()
     {
-        using (Harness _Host = new Harness(Harness.ServerFolder))
+        using (Harness _Host = new Harness(Harness.s_ServerFolder))
         {
             Assert.True(_Host.Launch());
             _Host.Relaunch();

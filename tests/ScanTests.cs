@@ -27,7 +27,7 @@ public class ScanTests
     [Fact]
     public void SeenTargetDownloadsItsVideoWithProgressThenPlaysIt()
     {
-        using (Harness _Host = new Harness(Harness.ServerFolder))
+        using (Harness _Host = new Harness(Harness.s_ServerFolder))
         {
             _Host.Launch();
             _Host.Scan(0);
@@ -50,7 +50,7 @@ public class ScanTests
     [Fact]
     public void LocalCopyLanguageAndQualityNamesErrorsAndTheStoppedTracker()
     {
-        using (Harness _Host = new Harness(Harness.ServerFolder))
+        using (Harness _Host = new Harness(Harness.s_ServerFolder))
         {
             _Host.Launch();
             _Host.Scan(1);
@@ -99,7 +99,7 @@ public class ScanTests
     [Fact]
     public void EmbeddedTargetPlaysBundledVideoAndDoubleTapsSwitchFullScreen()
     {
-        using (Harness _Host = new Harness(Harness.ServerFolder))
+        using (Harness _Host = new Harness(Harness.s_ServerFolder))
         {
             _Host.Launch();
             _Host.Scan(0);
