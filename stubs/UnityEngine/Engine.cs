@@ -76,7 +76,7 @@ namespace UnityEngine
             foreach (Behaviour _Behaviour in _Behaviours)
             {
                 MonoBehaviour _Script = _Behaviour as MonoBehaviour;
-                if (_Script != null && _Script.enabled && !_Script.m_IsStarted && !_Script.m_IsDestroyed)
+                if (_Script != null && _Script.enabled && !_Script.m_IsStarted && !_Script.m_IsDestroyed && _Script.gameObject.activeInHierarchy)
                 {
                     _Script.m_IsStarted = true;
                     Call(_Script, "Start");
