@@ -342,7 +342,8 @@ public class FlowControl : MonoBehaviour
         // The player and main camera are turned off only after the background fade has finished.
         Invoke("TurnOffOpeningVideoPlayer", GlobalParam.Instance.m_FadeTime);
         m_BGPage.FadeIn();
-        // The download begins as soon as the video ends or is skipped.
+        // The download-permission check, then the download, begins as soon as the video ends or is
+        // skipped.
         OnStartClicked();
 
         if (m_SkipButton != null)
