@@ -29,7 +29,7 @@ public class ARFileManager : MonoBehaviour
     public IEnumerator GetData()
     {
         // Index is an XML list of Data elements, each with a file name and its MD5 hex string.
-        var _WebRequest = UnityWebRequest.Get(GlobalParam.Instance.m_BaseURL+m_ConfigFile);
+        using var _WebRequest = UnityWebRequest.Get(GlobalParam.Instance.m_BaseURL+m_ConfigFile);
         yield return _WebRequest.SendWebRequest();
 
         if (_WebRequest.isNetworkError || _WebRequest.isHttpError)
@@ -40,7 +40,10 @@ public class ARFileManager : MonoBehaviour
         else
         {
             if (Parse(_WebRequest.downloadHandler.text) == false)
+            {
+                GlobalParam.Instance.m_IsErrorOccured = true;
                 yield break;
+            }
         }
     }
 
@@ -155,7 +158,7 @@ public class ARFileManager : MonoBehaviour
     {
         for(int i = 0;i < m_DownloadList.Count; i++)
         {
-            var _WebRequest = UnityWebRequest.Get(GlobalParam.Instance.m_BaseURL + m_DownloadList[i]);
+            using var _WebRequest = UnityWebRequest.Get(GlobalParam.Instance.m_BaseURL + m_DownloadList[i]);
             yield return _WebRequest.SendWebRequest();
 
             if (_WebRequest.isNetworkError || _WebRequest.isHttpError)

@@ -36,7 +36,7 @@ public class DLInfoDiscloser : MonoBehaviour
     /// </summary>
     public IEnumerator GetData()
     {
-        var _WebRequest = UnityWebRequest.Get(GlobalParam.Instance.m_BaseURL + m_ConfigFile);
+        using var _WebRequest = UnityWebRequest.Get(GlobalParam.Instance.m_BaseURL + m_ConfigFile);
         yield return _WebRequest.SendWebRequest();
 
         if (_WebRequest.isNetworkError || _WebRequest.isHttpError)

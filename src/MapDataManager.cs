@@ -77,7 +77,7 @@ public class MapDataManager : MonoBehaviour
 
     public IEnumerator GetData()
     {
-        UnityWebRequest _WebRequest = UnityWebRequest.Get(GlobalParam.Instance.m_BaseURL + m_MapFilename);
+        using UnityWebRequest _WebRequest = UnityWebRequest.Get(GlobalParam.Instance.m_BaseURL + m_MapFilename);
         yield return _WebRequest.SendWebRequest();
         if (_WebRequest.isNetworkError || _WebRequest.isHttpError)
         {
@@ -177,6 +177,7 @@ public class MapDataManager : MonoBehaviour
                 }
 
                 // Releases the JNI references; the intent is released only if one was created.
+                _Uri.Dispose();
                 _UriClass.Dispose();
                 _Clazz.Dispose();
                 _CurActivity.Dispose();

@@ -86,6 +86,8 @@ public class VideoDownloader : MonoBehaviour
             }
         }
 
+        m_WebRequest.Dispose();
+
         // The head is removed on failure too, so a failed file is not retried and can be queued
         // again.
         m_DownloadList.RemoveAt( 0 );
@@ -96,7 +98,8 @@ public class VideoDownloader : MonoBehaviour
 
     void CheckList()
     {
-        if( m_DownloadList.Count > 0 )
+        // A task that Download already started while this call waited is not started again.
+        if( m_DownloadList.Count > 0 && !m_DownloadList[0].m_IsDownloading )
         {
             m_DownloadList[0].m_IsDownloading = true;
             StartCoroutine( Download_C( m_DownloadList[0].m_Filename, GlobalParam.Instance.QualityString ) );

@@ -61,30 +61,19 @@ public class DownloadTests
     }
 
     [Fact]
-    public void IndexThatIsNotXmlLoadsNothingAndGoesOn()
-    {
-        string _Served = Harness.CopyServer();
-        File.WriteAllText(Path.Combine(_Served, "DataConfig.xml"), "not xml");
-        using (Harness _Host = new Harness(_Served))
-        {
-            _Host.Launch();
-            Assert.False(IsError);
-            Assert.DoesNotContain(" saved", _Host.Log);
-            Assert.Equal(new[] { "Embed_Mantis" }, Object.FindObjectsOfType<ImageTargetBehaviour>().Select(iTarget => iTarget.name));
-        }
-    }
-
-    [Fact]
     public void EachFailingStepShowsTheErrorDialogAndBackFromErrorRetries()
     {
         string _Served = Harness.CopyServer();
         string _Xml = File.ReadAllText(Path.Combine(_Served, "Insects.xml"));
+        string _Index = Path.Combine(_Served, "DataConfig.xml");
+        string _IndexXml = File.ReadAllText(_Index);
         System.Action<string> _Hide = iName => File.Move(Path.Combine(_Served, iName), Path.Combine(_Served, iName + ".off"));
         System.Action<string> _Restore = iName => File.Move(Path.Combine(_Served, iName + ".off"), Path.Combine(_Served, iName));
         System.Action[] _Changes =
         {
             () => _Hide("DataConfig.xml"),
-            () => { _Restore("DataConfig.xml"); _Hide("Insects.dat"); },
+            () => { _Restore("DataConfig.xml"); File.WriteAllText(_Index, "not xml"); },
+            () => { File.WriteAllText(_Index, _IndexXml); _Hide("Insects.dat"); },
             () => { _Restore("Insects.dat"); Harness.Publish(_Served, "Insects.xml", "<NotQCAR/>"); },
             () => { Harness.Publish(_Served, "Insects.xml", _Xml); _Hide("MapData.xml"); },
             () => _Restore("MapData.xml")

@@ -86,6 +86,13 @@ public class ScanTests
             _Host.Until(() => _Host.Log.Contains("Butterfly_L.mp4 finish download"));
             Assert.True(_Host.Log.IndexOf("Beetle_L.mp4 finish download") < _Host.Log.IndexOf("Butterfly_L.mp4 finish download"));
             Assert.True(File.Exists(Application.persistentDataPath + "/720p/Butterfly_L.mp4"));
+            // Queued within 0.1 s of the queue emptying: each file is fetched once, in order.
+            VideoDownloader.Instance.Download("Beetle_L.mp4");
+            VideoDownloader.Instance.Download("Butterfly_L.mp4");
+            _Host.Until(() => Regex.Matches(_Host.Log, "Butterfly_L.mp4 finish download").Count == 2);
+            _Host.Do("wait 0.5");
+            Assert.Equal(2, Regex.Matches(_Host.Log, "Beetle_L.mp4 finish download").Count);
+            Assert.Equal(2, Regex.Matches(_Host.Log, "Butterfly_L.mp4 finish download").Count);
 
             int _Found = Regex.Matches(_Host.Log, "OnTrackingFound Beetle").Count;
             _Host.Do("click FlowControl.BackToMain", "see Beetle");

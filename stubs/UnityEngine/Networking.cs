@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityWebRequest (UnityEngine.Networking; Unity cannot be had here): a
 // real HTTP GET in the background. downloadProgress grows as bytes arrive; isNetworkError
-// when no answer comes, isHttpError for a status of 400 or more.
+// when no answer comes, isHttpError for a status of 400 or more. Dispose lets go of the body.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient s_Client = new HttpClient();
 
@@ -53,6 +53,11 @@ namespace UnityEngine.Networking
         {
             Task.Run(Fetch);
             return new UnityWebRequestAsyncOperation(this);
+        }
+
+        public void Dispose()
+        {
+            downloadHandler = null;
         }
 
         async Task Fetch()
