@@ -24,11 +24,11 @@ public class ProgressUpdater : MonoBehaviour
     void Update()
     {
         // Reads 0 unless this file is the one currently downloading.
-        float iProgress = VideoDownloader.Instance.GetProgress( m_CurVideoFilename );
+        float _Progress = VideoDownloader.Instance.GetProgress( m_CurVideoFilename );
         // Truncates, so 0.999 shows 99%.
-        int iProgress100 = (int)(iProgress * 100);
+        int _Percent = (int)(_Progress * 100);
 
-        m_ProgressText.text = iProgress100 + "%";
+        m_ProgressText.text = _Percent + "%";
         m_Ring.Rotate( new Vector3( 0, 0, Time.deltaTime * m_AngularSpeed ) );
     }
 

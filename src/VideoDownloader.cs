@@ -43,10 +43,10 @@ public class VideoDownloader : MonoBehaviour
             }
         }
 
-        DownloadTask iDownloadTask = new DownloadTask();
-        iDownloadTask.m_Filename = iFilename;
-        iDownloadTask.m_IsDownloading = false;
-        m_DownloadList.Add( iDownloadTask );
+        DownloadTask _DownloadTask = new DownloadTask();
+        _DownloadTask.m_Filename = iFilename;
+        _DownloadTask.m_IsDownloading = false;
+        m_DownloadList.Add( _DownloadTask );
 
         Debug.Log( "going to download " + iFilename );
         
@@ -54,7 +54,7 @@ public class VideoDownloader : MonoBehaviour
         if( m_DownloadList.Count == 1 )
         {
             // Start Download
-            iDownloadTask.m_IsDownloading = true;
+            _DownloadTask.m_IsDownloading = true;
             StartCoroutine( Download_C( iFilename, GlobalParam.Instance.QualityString ) );
         }
     }
@@ -108,18 +108,18 @@ public class VideoDownloader : MonoBehaviour
 
     public float GetProgress( string iFilename )
     {
-        float iReturn = 0;
+        float _Progress = 0;
 
         for( int i = 0; i < m_DownloadList.Count; i++ )
         {
             // Queued but inactive tasks report 0.
             if( string.Equals( m_DownloadList[i].m_Filename, iFilename ) && m_DownloadList[i].m_IsDownloading )
             {
-                iReturn = m_WebRequest.downloadProgress;
+                _Progress = m_WebRequest.downloadProgress;
             }
         }
 
-        return iReturn;
+        return _Progress;
     }
 
     public class DownloadTask
