@@ -6,7 +6,7 @@ using UnityEngine.Networking;
 
 public class MapDataManager : MonoBehaviour
 {
-    static MapDataManager m_Instance;
+    static MapDataManager s_Instance;
     public GameObject m_MapButton;
     public string m_MapFilename;
     public bool m_IsLaunchMapApp;
@@ -31,7 +31,7 @@ public class MapDataManager : MonoBehaviour
     {
         get
         {
-            return m_Instance;
+            return s_Instance;
         }
     }
     /// <summary>
@@ -72,7 +72,7 @@ public class MapDataManager : MonoBehaviour
 
     void Awake()
     {
-        m_Instance = this;
+        s_Instance = this;
     }
 
     public IEnumerator GetData()
