@@ -47,21 +47,21 @@ public class CanvasScaleDecider : MonoBehaviour
 
             // Example: 1080 high on a 1080x1920 template gives factor 1; a 2400-wide screen leaves
             // 480 spare, 240 per side.
-            float _Factor1 = _ScreenH / GlobalParam.Instance.m_TemplateHeight;
-            float _ScreenW_Current = _ScreenW / _Factor1;
+            float _Factor = _ScreenH / GlobalParam.Instance.m_TemplateHeight;
+            float _ScreenW_Current = _ScreenW / _Factor;
             float _LeftOverW = _ScreenW_Current - GlobalParam.Instance.m_TemplateWidth;
             float _HalfLeftOverW = _LeftOverW * 0.5f;
 
             Vector2 _FillSize = new Vector2(_HalfLeftOverW, GlobalParam.Instance.m_TemplateHeight);
             // Bar centre sits half the template width plus half a bar from the middle, e.g.
             // (1920+240)/2 = 1080.
-            float _FillPosY = (GlobalParam.Instance.m_TemplateWidth + _HalfLeftOverW) * 0.5f;
+            float _FillPosX = (GlobalParam.Instance.m_TemplateWidth + _HalfLeftOverW) * 0.5f;
 
             m_RightFill.sizeDelta = _FillSize;
-            m_RightFill.anchoredPosition = new Vector2(_FillPosY, 0);
+            m_RightFill.anchoredPosition = new Vector2(_FillPosX, 0);
             
             m_LeftFill.sizeDelta = _FillSize;
-            m_LeftFill.anchoredPosition = new Vector2(-_FillPosY, 0);
+            m_LeftFill.anchoredPosition = new Vector2(-_FillPosX, 0);
             
             m_TopFill.gameObject.SetActive(false);
             m_BottomFill.gameObject.SetActive(false);
@@ -74,13 +74,13 @@ public class CanvasScaleDecider : MonoBehaviour
             // Fixed width so edges look the same on screens matching the template.
             float _WidthExt = 120f;
             Vector2 _FillSize = new Vector2(_WidthExt, GlobalParam.Instance.m_TemplateHeight);
-            float _FillPosY = (GlobalParam.Instance.m_TemplateWidth + _WidthExt) * 0.5f;
+            float _FillPosX = (GlobalParam.Instance.m_TemplateWidth + _WidthExt) * 0.5f;
 
             m_RightFill.sizeDelta = _FillSize;
-            m_RightFill.anchoredPosition = new Vector2(_FillPosY, 0);
+            m_RightFill.anchoredPosition = new Vector2(_FillPosX, 0);
 
             m_LeftFill.sizeDelta = _FillSize;
-            m_LeftFill.anchoredPosition = new Vector2(-_FillPosY, 0);
+            m_LeftFill.anchoredPosition = new Vector2(-_FillPosX, 0);
 
             m_TopFill.gameObject.SetActive(false);
             m_BottomFill.gameObject.SetActive(false);
@@ -92,20 +92,20 @@ public class CanvasScaleDecider : MonoBehaviour
             _CanvasScaler.matchWidthOrHeight = 0f;
             GlobalParam.Instance.m_OpeningVideoPlayer.aspectRatio = UnityEngine.Video.VideoAspectRatio.FitHorizontally;
 
-            float _Factor2 = _ScreenW / GlobalParam.Instance.m_TemplateWidth;
-            float _ScreenH_Current = _ScreenH / _Factor2;
+            float _Factor = _ScreenW / GlobalParam.Instance.m_TemplateWidth;
+            float _ScreenH_Current = _ScreenH / _Factor;
             float _LeftOverH = _ScreenH_Current - GlobalParam.Instance.m_TemplateHeight;
             float _HalfLeftOverH = _LeftOverH * 0.5f;
 
             Vector2 _FillSize = new Vector2(GlobalParam.Instance.m_TemplateWidth, _HalfLeftOverH);
-            // Despite the name this is a Y offset, half template height plus half a bar.
-            float _FillPosX = (GlobalParam.Instance.m_TemplateHeight + _HalfLeftOverH) * 0.5f;
+            // Bar centre sits half the template height plus half a bar from the middle.
+            float _FillPosY = (GlobalParam.Instance.m_TemplateHeight + _HalfLeftOverH) * 0.5f;
 
             m_TopFill.sizeDelta = _FillSize;
-            m_TopFill.anchoredPosition = new Vector2(0, _FillPosX);
+            m_TopFill.anchoredPosition = new Vector2(0, _FillPosY);
 
             m_BottomFill.sizeDelta = _FillSize;
-            m_BottomFill.anchoredPosition = new Vector2(0, -_FillPosX);
+            m_BottomFill.anchoredPosition = new Vector2(0, -_FillPosY);
 
             m_LeftFill.gameObject.SetActive(false);
             m_RightFill.gameObject.SetActive(false);
