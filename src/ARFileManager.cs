@@ -60,9 +60,9 @@ public class ARFileManager : MonoBehaviour
         {
             _XmlDoc.LoadXml(iContent);
         }
-        catch(XmlException _Excption)
+        catch(XmlException _Exception)
         {
-            Debug.Log(_Excption.Message);
+            Debug.Log(_Exception.Message);
             return false;
         }
 
@@ -178,12 +178,12 @@ public class ARFileManager : MonoBehaviour
 
     public IEnumerator LoadFile(string iName)
     {
-        bool _Res = DataSet.Exists(Application.temporaryCachePath + "/" + iName, VuforiaUnity.StorageType.STORAGE_ABSOLUTE);
+        bool _IsExisting = DataSet.Exists(Application.temporaryCachePath + "/" + iName, VuforiaUnity.StorageType.STORAGE_ABSOLUTE);
         // Tracker is stopped below and not restarted in this method.
         var _ObjTracker = TrackerManager.Instance.GetTracker<ObjectTracker>();
         var _DS = _ObjTracker.CreateDataSet();
-        var _Res2 = _DS.Load(Application.temporaryCachePath + "/" + iName, VuforiaUnity.StorageType.STORAGE_ABSOLUTE);
-        if (_Res2 == true)
+        var _IsLoaded = _DS.Load(Application.temporaryCachePath + "/" + iName, VuforiaUnity.StorageType.STORAGE_ABSOLUTE);
+        if (_IsLoaded == true)
         {
             Debug.Log(iName + "loaded");
         }

@@ -54,17 +54,17 @@ public class CSVParser
 
     protected static void CollectData(string iInput, int iStartIdx, int iEndIdx)
     {
-        string _Temp = iInput.Substring(iStartIdx, iEndIdx - iStartIdx);
+        string _Line = iInput.Substring(iStartIdx, iEndIdx - iStartIdx);
         // Plain comma split with no quoting, so quoted commas split fields.
-        string[] _StrList = _Temp.Split(',');
+        string[] _StrList = _Line.Split(',');
 
-        List<string> _StrList2 = new List<string>();
+        List<string> _Row = new List<string>();
         for (int i = 0; i < _StrList.Length; i++)
         {
-            _StrList2.Add(_StrList[i]);
+            _Row.Add(_StrList[i]);
         }
 
-        m_ParsedResult.Add(_StrList2);
+        m_ParsedResult.Add(_Row);
     }
 
     protected static List<List<string>> m_ParsedResult = new List<List<string>>();
