@@ -409,22 +409,22 @@ public class FlowControl : MonoBehaviour
     void ToPage(GlobalEnum.UIState iPage)
     {
         GlobalParam.Instance.m_IsInTransition = true;
-        int _LastIndex = (int)m_CurPage;
+        int _PageIndex = (int)m_CurPage;
         // Indices at or past the list count, Max among them, are skipped, so the list must hold
         // one entry per UIState in enum order.
-        if (_LastIndex < m_AllPageControllers.Count)
+        if (_PageIndex < m_AllPageControllers.Count)
         {
-            for (int i = 0; i < m_AllPageControllers[_LastIndex].m_PageControllerList.Count; i++)
+            for (int i = 0; i < m_AllPageControllers[_PageIndex].m_PageControllerList.Count; i++)
             {
-                m_AllPageControllers[_LastIndex].m_PageControllerList[i].FadeOut();
+                m_AllPageControllers[_PageIndex].m_PageControllerList[i].FadeOut();
             }
         }
-        _LastIndex = (int)iPage;
-        if (_LastIndex < m_AllPageControllers.Count)
+        _PageIndex = (int)iPage;
+        if (_PageIndex < m_AllPageControllers.Count)
         {
-            for (int i = 0; i < m_AllPageControllers[_LastIndex].m_PageControllerList.Count; i++)
+            for (int i = 0; i < m_AllPageControllers[_PageIndex].m_PageControllerList.Count; i++)
             {
-                m_AllPageControllers[_LastIndex].m_PageControllerList[i].FadeIn();
+                m_AllPageControllers[_PageIndex].m_PageControllerList[i].FadeIn();
             }
         }
         m_CurPage = iPage;

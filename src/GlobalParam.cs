@@ -97,7 +97,7 @@ public class GlobalParam : MonoBehaviour
     {
         m_IsErrorOccured = false;
         // Height over width, e.g. 1080/1920 = 0.5625 in landscape.
-        m_ScreenRatio = (float)Screen.height / (float)Screen.width;
+        m_ScreenRatio = (float)Screen.height / Screen.width;
         m_IsPlayingVideo = false;
 
         SetQuality();
